@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Threading;
 using QC.QMSLPhone;
 using QC.SwDownloadDLL;
 
@@ -10,6 +12,7 @@ namespace QFIL
         public string DeviceType = "emmc";
         public string SearchPath = "";
         public string Port = "";
+        public string[] RawProgramXmls = new string[0];
         public string BackupRestorePartitions = "";
         public Dictionary<uint, List<GPTParser.partition_info_t>> Partitions = new Dictionary<uint, List<GPTParser.partition_info_t>>();
 
@@ -71,6 +74,31 @@ namespace QFIL
             }
             if (ConfigBackupRestorePartitions != null)
                 ConfigBackupRestorePartitions(this, EventArgs.Empty);
+        }
+
+        /// <summary>
+        /// Programs the rawprogram XMLs (a relative name is found in imageFolder) with the images
+        /// from imageFolder, on a background thread; throws when the run cannot start. finished gets
+        /// null when every file was written, else the failure's text.
+        /// </summary>
+        public void StartProgram(string[] xmls, string imageFolder, Action<string> finished)
+        {
+            if (xmls.Length == 0)
+                throw new Exception("No rawprogram XML set");
+            SwDownload download = new SwDownload(OpenPhone(), SectorSize);
+            download.StatusMessage += (sender, information) => StatusMessage?.Invoke(this, information);
+            Thread run = new Thread(() =>
+            {
+                string error = null;
+                foreach (string xml in xmls)
+                {
+                    if (error == null)
+                        error = download.Download(Path.Combine(imageFolder, xml), imageFolder);
+                }
+                finished(error);
+            });
+            run.IsBackground = true;
+            run.Start();
         }
     }
 }

@@ -292,6 +292,7 @@ namespace QFIL
                  // OperationContext.Current exists only while a WCF operation is running, so this
                  // method must be reached through the service contract and not called directly.
                  CallbackChannel = OperationContext.Current.GetCallbackChannel<IQFILServiceCallback>();
+                IsBind = true;
                 if (OnRegisterLog != null)
                 {
                     // Runs after the channel is stored, so logs the handler sends can already
