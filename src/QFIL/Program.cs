@@ -57,7 +57,7 @@ namespace QFIL
                 logRegistered = true;
             };
             Action<string> finished = error => service.SendNotify(new RemoteNotify(processIndex, RemoteEvent.EVENT_PROGRAM_END, error == null ? "Passed" : "Failed: " + error));
-            service.OnSendRemountControl = ctrl =>
+            service.OnSendRemoteControl = ctrl =>
             {
                 try
                 {

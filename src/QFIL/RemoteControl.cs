@@ -264,7 +264,7 @@ namespace QFIL
         public delegate RemoteResponse SendRemoteControlCallback(RemoteControl ctrl);
 
         //Delegate
-        public SendRemoteControlCallback OnSendRemountControl;
+        public SendRemoteControlCallback OnSendRemoteControl;
         public RegisterLogCallback OnRegisterLog;
 
         //Client service interface
@@ -342,9 +342,9 @@ namespace QFIL
         public RemoteResponse SendQFILRemoteControl(RemoteControl ctrl)
         {
             //QFIL operation
-            if (OnSendRemountControl != null)
+            if (OnSendRemoteControl != null)
             {
-                return OnSendRemountControl(ctrl);
+                return OnSendRemoteControl(ctrl);
             }
             // With no handler registered the command is not run, and its text is returned with
             // ERR_INVOKE_FAIL.
