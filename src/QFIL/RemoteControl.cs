@@ -51,13 +51,11 @@ namespace QFIL
             // A null or empty info leaves out the " --- " suffix.
             if (info != null && info != "")
             {
-                string Msg = "Process " + this.processIndex.ToString() + " Event: " + this.evt.ToString() + " --- " + this.info;
-                return Msg;
+                return "Process " + this.processIndex.ToString() + " Event: " + this.evt.ToString() + " --- " + this.info;
             }
             else
             {
-                string Msg = "Process " + this.processIndex.ToString() + " Event: " + this.evt.ToString();
-                return Msg;
+                return "Process " + this.processIndex.ToString() + " Event: " + this.evt.ToString();
             }
         }
     }
@@ -93,13 +91,11 @@ namespace QFIL
             // A negative index, such as the default -1, marks a log written by the client itself.
             if (processIndex >= 0)
             {
-                string Msg = "Process " + this.processIndex.ToString() + " Log: " + this.log;
-                return Msg;
+                return "Process " + this.processIndex.ToString() + " Log: " + this.log;
             }
             else
             {
-                string Msg = "Client Log: " + this.log;
-                return Msg;
+                return "Client Log: " + this.log;
             }
         }
 
@@ -161,13 +157,11 @@ namespace QFIL
         {
             if (param != null && param != "")
             {
-                string Msg = "Process " + this.processIndex.ToString() + " CMD: " + this.cmd.ToString() + " --- " + this.param;
-                return Msg;
+                return "Process " + this.processIndex.ToString() + " CMD: " + this.cmd.ToString() + " --- " + this.param;
             }
             else
             {
-                string Msg = "Process " + this.processIndex.ToString() + "CMD: " + this.cmd.ToString();
-                return Msg;
+                return "Process " + this.processIndex.ToString() + "CMD: " + this.cmd.ToString();
             }
         }
     }
@@ -238,13 +232,11 @@ namespace QFIL
         {
             if (message != null && message != "")
             {
-                string Msg = "Process " + this.processIndex.ToString() + " ERR: " + this.err.ToString() + " --- " + this.message;
-                return Msg;
+                return "Process " + this.processIndex.ToString() + " ERR: " + this.err.ToString() + " --- " + this.message;
             }
             else
             {
-                string Msg = "Process " + this.processIndex.ToString() + "ERR: " + this.err.ToString();
-                return Msg;
+                return "Process " + this.processIndex.ToString() + "ERR: " + this.err.ToString();
             }
         }
 
