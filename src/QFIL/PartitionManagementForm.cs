@@ -120,11 +120,11 @@ namespace QFIL
 
             foreach (uint key in executer.Partitions.Keys)
             {
-                foreach (GPTParser.partition_info_t partitions in executer.Partitions[key])
+                foreach (GPTParser.partition_info_t partition in executer.Partitions[key])
                 {
                     List<string> gRow = new List<string>();
                     gRow.Add(key.ToString());
-                    gRow.Add(partitions.PartitionName);
+                    gRow.Add(partition.PartitionName);
 
                     // Each range runs from the first byte of StartingLBA to the last byte of
                     // EndingLBA, using 512-byte sectors for eMMC and 4096 for UFS. For example,
@@ -132,13 +132,13 @@ namespace QFIL
                     // and stops the refresh.
                     if (executer.DeviceType.ToLower() == "emmc")
                         gRow.Add(String.Format("{0:X8}~{1:X8}",
-                                                partitions.StartingLBA * 512,
-                                                (partitions.EndingLBA * 512) + 511));
+                                                partition.StartingLBA * 512,
+                                                (partition.EndingLBA * 512) + 511));
 
                     else if (executer.DeviceType.ToLower() == "ufs")
                         gRow.Add(String.Format("{0:X8}~{1:X8}",
-                                                partitions.StartingLBA * 4096,
-                                                (partitions.EndingLBA * 4096) + 4095));
+                                                partition.StartingLBA * 4096,
+                                                (partition.EndingLBA * 4096) + 4095));
 
                     else
                         throw new Exception("Fail to get sector size for " + executer.DeviceType);
@@ -146,7 +146,7 @@ namespace QFIL
                     dgvPartitionManagement.AddRow(gRow);
                     // RowCount - 1 is the index of the row just added. The Shown handler applies
                     // these indices once the dialog is displayed.
-                    if (isPartitionSelected(key, partitions.PartitionName))
+                    if (isPartitionSelected(key, partition.PartitionName))
                         selectedRows.Add(dgvPartitionManagement.RowCount - 1);
                 }
             }
